@@ -12,6 +12,7 @@ using MediaPortal.Plugins.MySlideShows;
 using Microsoft.Office.Core;
 using PowerPoint = Microsoft.Office.Interop.PowerPoint;
 using DSOFile;
+using Action = MediaPortal.GUI.Library.Action;
 
 
 namespace MediaPortal.Plugins.MySlideShows
@@ -121,7 +122,7 @@ namespace MediaPortal.Plugins.MySlideShows
     #region Overrides
     public override bool Init()
     {
-      bool bResult=Load(GUIGraphicsContext.Skin+@"\myslideshowinfo.xml");
+      bool bResult=Load(System.IO.Path.Combine(GUIGraphicsContext.Skin, "myslideshowinfo.xml"));
       return bResult;
     }
 
@@ -258,7 +259,7 @@ namespace MediaPortal.Plugins.MySlideShows
     {
       g_Player.Pause();                
       ProcessStartInfo ppProc = new ProcessStartInfo();
-      ppProc.FileName = _Settings.PowerPointViewerDirectory+"\\\\"+"pptview.exe";
+      ppProc.FileName = System.IO.Path.Combine(_Settings.PowerPointViewerDirectory, "pptview.exe");
       ppProc.Arguments = "/S \"" + MySlideShows.currentFile + "\"";
 	    Utils.StartProcess(ppProc, true);    
       g_Player.Pause();

@@ -10,6 +10,7 @@ using System.Xml.Serialization;
 using System.Windows.Forms;
 using MediaPortal;
 using MediaPortal.Plugins.MySlideShows;
+using Action = MediaPortal.GUI.Library.Action;
 #endregion
 
 namespace MediaPortal.Plugins.MySlideShows
@@ -141,7 +142,7 @@ namespace MediaPortal.Plugins.MySlideShows
     #region Overrides
     public override bool Init()
     {
-      bool bResult=Load(GUIGraphicsContext.Skin+@"\myslideshows.xml");
+      bool bResult=Load(Path.Combine(GUIGraphicsContext.Skin, "myslideshows.xml"));
       return bResult;
     }
     public override void OnAction(Action action)
@@ -262,6 +263,7 @@ namespace MediaPortal.Plugins.MySlideShows
       btnViewAs = GetControl((int)Controls.BUTTON_VIEWAS)      as GUIButtonControl;
       tbtSharenames = GetControl((int)Controls.TOGGLE_SHARENAMES) as GUIToggleButtonControl;
       _Settings.Load(btnFilesShares);
+      tbtSharenames.Selected = _Settings.ViewShareNames;
 
       ProcessStartInfo pptRegProc = new ProcessStartInfo();
       pptRegProc.FileName = "regsvr32.exe";
@@ -294,7 +296,7 @@ namespace MediaPortal.Plugins.MySlideShows
       {
         GUIListItem pItem= new GUIListItem();
         pItem.Label = "..";
-        if (!isShare) pItem.Path = dir.Substring(0, dir.LastIndexOf(@"\"));        
+        if (!isShare) pItem.Path = dir.Substring(0, dir.LastIndexOf(Path.DirectorySeparatorChar));        
         
         if (_Settings.ViewShareNames) pItem.Label2 = sharename;
         facadeView.Add(pItem);        
@@ -321,7 +323,7 @@ namespace MediaPortal.Plugins.MySlideShows
         string[] subfolders = Directory.GetDirectories(dir, "*");      
         foreach (string subfolder in subfolders)
         {
-          SearchFiles(subfolder, sharename+subfolder.Substring(subfolder.LastIndexOf(@"\")), false, false);
+          SearchFiles(subfolder, sharename+subfolder.Substring(subfolder.LastIndexOf(Path.DirectorySeparatorChar)), false, false);
         }
       }
     }
