@@ -10,7 +10,7 @@ namespace DSOFile
 {
   public enum dsoFileOpenOptions
   {
-    dsoOptionUseMBCStringsForNewSets = 8
+    dsoOptionUseMBCStringsForNewSets
   }
 
   public class SummaryProperties

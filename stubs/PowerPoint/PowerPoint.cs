@@ -12,8 +12,8 @@ namespace Microsoft.Office.Core
 {
   public enum MsoTriState
   {
-    msoFalse = 0,
-    msoTrue = -1
+    msoFalse,
+    msoTrue
   }
 }
 
