@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
@@ -21,9 +20,11 @@ namespace Microsoft.Office.Interop.PowerPoint
 {
   using Microsoft.Office.Core;
 
-  // PowerPoint's event interface: a sink's method with [DispId(2014)] is SlideShowEnd.
+  // PowerPoint's event interface, which a sink must implement to be advised.
   public interface EApplication
   {
+    [DispId(2014)]
+    void SlideShowEnd(Presentation Pres);
   }
 
   public class Application : UCOMIConnectionPointContainer
@@ -52,6 +53,8 @@ namespace Microsoft.Office.Interop.PowerPoint
 
     public void Advise(object pUnkSink, out int pdwCookie)
     {
+      // Like COM: a sink that does not answer for the event interface can't connect.
+      if (!(pUnkSink is EApplication)) throw new COMException("The sink does not implement EApplication.", unchecked((int)0x80040202));
       pdwCookie = m_NextCookie++;
       m_Sinks[pdwCookie] = pUnkSink;
     }
@@ -59,23 +62,18 @@ namespace Microsoft.Office.Interop.PowerPoint
     {
       m_Sinks.Remove(dwCookie);
     }
-    // Calls the method with this DispId on each sink; like COM, it logs what a sink throws.
-    internal void Fire(int dispId, params object[] args)
+    // Tells each sink that the show ended; like COM, it logs what a sink throws.
+    internal void FireSlideShowEnd(Presentation Pres)
     {
-      foreach (object sink in new List<object>(m_Sinks.Values))
+      foreach (EApplication sink in new List<object>(m_Sinks.Values))
       {
-        foreach (MethodInfo method in sink.GetType().GetMethods())
+        try
         {
-          DispIdAttribute id = (DispIdAttribute)Attribute.GetCustomAttribute(method, typeof(DispIdAttribute));
-          if (id == null || id.Value != dispId) continue;
-          try
-          {
-            method.Invoke(sink, args);
-          }
-          catch (TargetInvocationException ex)
-          {
-            Console.WriteLine("PowerPoint: event sink failed: " + ex.InnerException.Message);
-          }
+          sink.SlideShowEnd(Pres);
+        }
+        catch (Exception ex)
+        {
+          Console.WriteLine("PowerPoint: event sink failed: " + ex.Message);
         }
       }
     }
@@ -155,7 +153,7 @@ namespace Microsoft.Office.Interop.PowerPoint
       show.FormClosed += (sender, e) =>
       {
         Console.WriteLine("PowerPoint: slide show ended: " + m_Presentation.m_FileName);
-        m_Presentation.m_Application.m_ConnectionPoint.Fire(2014, m_Presentation);
+        m_Presentation.m_Application.m_ConnectionPoint.FireSlideShowEnd(m_Presentation);
       };
       show.Show();
       Console.WriteLine("PowerPoint: slide show running: " + m_Presentation.m_FileName);

@@ -17,7 +17,7 @@ using Action = MediaPortal.GUI.Library.Action;
 
 namespace MediaPortal.Plugins.MySlideShows
 {
-  public class MySlideShowInfo : GUIWindow
+  public class MySlideShowInfo : GUIWindow, PowerPoint.EApplication
   {
     #region Skin Variables
     [SkinControlAttribute(3)]	  protected GUILabelControl lblTitle=null;
