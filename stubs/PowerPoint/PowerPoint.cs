@@ -48,15 +48,16 @@ namespace Microsoft.Office.Interop.PowerPoint
 
   public class ConnectionPoint : UCOMIConnectionPoint
   {
-    internal Dictionary<int, object> m_Sinks = new Dictionary<int, object>();
+    internal Dictionary<int, EApplication> m_Sinks = new Dictionary<int, EApplication>();
     int m_NextCookie = 1;
 
     public void Advise(object pUnkSink, out int pdwCookie)
     {
       // Like COM: a sink that does not answer for the event interface can't connect.
-      if (!(pUnkSink is EApplication)) throw new COMException("The sink does not implement EApplication.", unchecked((int)0x80040202));
+      EApplication sink = pUnkSink as EApplication;
+      if (sink == null) throw new COMException("The sink does not implement EApplication.", unchecked((int)0x80040202));
       pdwCookie = m_NextCookie++;
-      m_Sinks[pdwCookie] = pUnkSink;
+      m_Sinks[pdwCookie] = sink;
     }
     public void Unadvise(int dwCookie)
     {
@@ -65,7 +66,7 @@ namespace Microsoft.Office.Interop.PowerPoint
     // Tells each sink that the show ended; like COM, it logs what a sink throws.
     internal void FireSlideShowEnd(Presentation Pres)
     {
-      foreach (EApplication sink in new List<object>(m_Sinks.Values))
+      foreach (EApplication sink in new List<EApplication>(m_Sinks.Values))
       {
         try
         {
