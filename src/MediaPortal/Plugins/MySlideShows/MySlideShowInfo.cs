@@ -105,8 +105,8 @@ namespace MediaPortal.Plugins.MySlideShows
         {
           using (MediaPortal.Profile.Xml xmlreader = new MediaPortal.Profile.Xml("MediaPortal.xml"))
           {
-            m_strView       = (string)xmlreader.GetValueAsString("MySlideshows","ViewSystem","Office2003");
-            m_strPPTViewDir = (string)xmlreader.GetValueAsString("MySlideshows","PowerPointViewerDirectory","C:\\Program Files\\Microsoft Office\\PowerPoint Viewer");
+            m_strView       = xmlreader.GetValueAsString("MySlideshows","ViewSystem","Office2003");
+            m_strPPTViewDir = xmlreader.GetValueAsString("MySlideshows","PowerPointViewerDirectory","C:\\Program Files\\Microsoft Office\\PowerPoint Viewer");
           }
         }
       }
@@ -115,15 +115,14 @@ namespace MediaPortal.Plugins.MySlideShows
     #region Constructor
     public MySlideShowInfo()
     {
-      GetID=(int)30001;
+      GetID=30001;
     }
     #endregion Constructor
 
     #region Overrides
     public override bool Init()
     {
-      bool bResult=Load(System.IO.Path.Combine(GUIGraphicsContext.Skin, "myslideshowinfo.xml"));
-      return bResult;
+      return Load(System.IO.Path.Combine(GUIGraphicsContext.Skin, "myslideshowinfo.xml"));
     }
 
     public override void OnAction (Action action)
@@ -223,7 +222,7 @@ namespace MediaPortal.Plugins.MySlideShows
       {
         DSOFile.OleDocumentProperties oleDocProps = new OleDocumentPropertiesClass();
         oleDocProps.Open(MySlideShows.currentFile, true, dsoFileOpenOptions.dsoOptionUseMBCStringsForNewSets);
-        DSOFile.SummaryProperties props = (DSOFile.SummaryProperties)oleDocProps.SummaryProperties;
+        DSOFile.SummaryProperties props = oleDocProps.SummaryProperties;
         
         lblMadeBy.Label = props.Author;
         lblDate.Label   = props.DateCreated.ToString();
@@ -268,7 +267,7 @@ namespace MediaPortal.Plugins.MySlideShows
     {
       g_Player.Pause();
       ppApp = new PowerPoint.Application();
-      ppPres = (PowerPoint._Presentation)ppApp.Presentations.Open(MySlideShows.currentFile, Microsoft.Office.Core.MsoTriState.msoTrue, Microsoft.Office.Core.MsoTriState.msoFalse, Microsoft.Office.Core.MsoTriState.msoFalse);
+      ppPres = ppApp.Presentations.Open(MySlideShows.currentFile, Microsoft.Office.Core.MsoTriState.msoTrue, Microsoft.Office.Core.MsoTriState.msoFalse, Microsoft.Office.Core.MsoTriState.msoFalse);
       ppPres.SlideShowSettings.Run();    
       SetForegroundWindow((IntPtr)ppPres.SlideShowWindow.HWND,true);
 

@@ -110,13 +110,13 @@ namespace MediaPortal.Plugins.MySlideShows
       {
         using (MediaPortal.Profile.Xml xmlreader=new MediaPortal.Profile.Xml("MediaPortal.xml"))
         {
-          m_strNames = (string)xmlreader.GetValueAsString("MySlideshows","sharenames","");
-          m_strFolders = (string)xmlreader.GetValueAsString("MySlideshows","sharefolders","");
+          m_strNames = xmlreader.GetValueAsString("MySlideshows","sharenames","");
+          m_strFolders = xmlreader.GetValueAsString("MySlideshows","sharefolders","");
           m_ViewMode = (GUIFacadeControl.ViewMode)xmlreader.GetValueAsInt("MySlideshows","SlideshowViewMode",(int)GUIFacadeControl.ViewMode.List);
-          m_ViewType = (int)xmlreader.GetValueAsInt("MySlideshows","SlideshowViewType",0);
+          m_ViewType = xmlreader.GetValueAsInt("MySlideshows","SlideshowViewType",0);
           if (m_ViewType == 1)
             btnFileShares.Label = GUILocalizeStrings.Get((int)Strings.LABEL_SHARES);
-          m_ViewShareNames = (bool)xmlreader.GetValueAsBool("MySlideshows","ViewSharenames",false);
+          m_ViewShareNames = xmlreader.GetValueAsBool("MySlideshows","ViewSharenames",false);
         }
       }
       public void Save()
@@ -135,15 +135,14 @@ namespace MediaPortal.Plugins.MySlideShows
     #region Constructor
     public MySlideShows()
     {
-      GetID=(int)30000;
+      GetID=30000;
     }
     #endregion Constructor
 
     #region Overrides
     public override bool Init()
     {
-      bool bResult=Load(Path.Combine(GUIGraphicsContext.Skin, "myslideshows.xml"));
-      return bResult;
+      return Load(Path.Combine(GUIGraphicsContext.Skin, "myslideshows.xml"));
     }
     public override void OnAction(Action action)
     {
