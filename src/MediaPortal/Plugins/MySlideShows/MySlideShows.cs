@@ -301,9 +301,9 @@ namespace MediaPortal.Plugins.MySlideShows
         facadeView.Add(pItem);        
       }
 
-      string[] folders = Directory.GetFiles(dir, "*");            
+      string[] files = Directory.GetFiles(dir, "*");            
       
-      foreach (string file in folders)
+      foreach (string file in files)
       {
         FileInfo flInfo = new FileInfo(file);        
         if (flInfo.Extension == ".ppt" || flInfo.Extension == ".pps")
@@ -348,11 +348,11 @@ namespace MediaPortal.Plugins.MySlideShows
         facadeView.Clear();
         for (int cnt = 0;cnt < sharefolders.Length; cnt++)
         {         
-          GUIListItem pIte = new GUIListItem();
-          pIte.Label = sharenames[cnt];
-          pIte.Path = sharefolders[cnt];          
-          if (_Settings.ViewShareNames) pIte.Label2 = sharenames[cnt];          
-          facadeView.Add(pIte);          
+          GUIListItem pItem = new GUIListItem();
+          pItem.Label = sharenames[cnt];
+          pItem.Path = sharefolders[cnt];          
+          if (_Settings.ViewShareNames) pItem.Label2 = sharenames[cnt];          
+          facadeView.Add(pItem);          
         }
       }
     }
