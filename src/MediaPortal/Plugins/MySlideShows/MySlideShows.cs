@@ -63,7 +63,7 @@ namespace MediaPortal.Plugins.MySlideShows
       protected string m_strNames =""; 
       protected string m_strFolders =""; 
       protected GUIFacadeControl.ViewMode m_ViewMode=GUIFacadeControl.ViewMode.List;
-      protected int m_ViewType = 0;
+      protected int m_ViewType = (int)ViewTypes.VT_ALLFILES;
       protected bool m_ViewShareNames = false;      
       #endregion 
 
@@ -113,8 +113,8 @@ namespace MediaPortal.Plugins.MySlideShows
           m_strNames = xmlreader.GetValueAsString("MySlideshows","sharenames","");
           m_strFolders = xmlreader.GetValueAsString("MySlideshows","sharefolders","");
           m_ViewMode = (GUIFacadeControl.ViewMode)xmlreader.GetValueAsInt("MySlideshows","SlideshowViewMode",(int)GUIFacadeControl.ViewMode.List);
-          m_ViewType = xmlreader.GetValueAsInt("MySlideshows","SlideshowViewType",0);
-          if (m_ViewType == 1)
+          m_ViewType = xmlreader.GetValueAsInt("MySlideshows","SlideshowViewType",(int)ViewTypes.VT_ALLFILES);
+          if (m_ViewType == (int)ViewTypes.VT_SHARES)
             btnFileShares.Label = GUILocalizeStrings.Get((int)Strings.LABEL_SHARES);
           m_ViewShareNames = xmlreader.GetValueAsBool("MySlideshows","ViewSharenames",false);
         }
@@ -400,7 +400,7 @@ namespace MediaPortal.Plugins.MySlideShows
       else
       {
         facadeView.Clear();
-        Log.Write("Search "+currentFile,new object[0]);
+        Log.Write("Search "+currentFile);
         char[] delims = new char[1];
         delims[0] = '|';
         string[] sharefolders = _Settings.sharefolders.Split(delims); 
